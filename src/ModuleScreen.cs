@@ -78,7 +78,8 @@ public class ModuleScreen : MonoBehaviour
 
     public void ExportModule()
     {
-
+        moduleHandler.SaveModule();
+        ModuleManager.instance.ShowModulesFolder();
     }
 
     public void NavigateMenu()

@@ -159,6 +159,7 @@ public class WordScreen : MonoBehaviour
     {
         //Delete word
         moduleHandler.DeleteWord(word);
+        moduleHandler.SaveModule();
 
         SceneManager.LoadScene("Module");
     }

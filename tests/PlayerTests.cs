@@ -150,4 +150,22 @@ public class PlayerTests
 
         Assert.EndsWith("> call ExitApplication\n", output);
     }
+
+    [Fact]
+    public void ExportShowsTheModulesFolderHoldingTheModule()
+    {
+        SeedModule();
+        string output = Run("click animals", "call ExportModule");
+
+        Assert.Contains("Explorer: " + folder + "/Modules\nanimals.module\n", output);
+    }
+
+    [Fact]
+    public void DeletedWordStaysDeletedWhenTheModuleIsOpenedAgain()
+    {
+        SeedModule();
+        string output = Run("click animals", "click cat", "call DeleteWord", "call NavigateMenu", "click animals");
+
+        Assert.EndsWith("> click animals\n[Module]\n  Title: animals\n", output);
+    }
 }
