@@ -13,8 +13,9 @@ public class RecordingTests
         string modulePath = parent + "/animals";
         Directory.CreateDirectory(modulePath + "/audio");
         File.WriteAllText(modulePath + "/ModuleManifest.json", "{\"name\": \"animals\", \"wordList\": [\"cat\"]}");
-        SavWav.Save(modulePath + "/audio/cat_Pronunciation.wav", Tone(new[] { 0.5f, -0.25f, 0.75f }, 1, 44100));
-        SavWav.Save(modulePath + "/audio/cat_Phonetics.wav", Tone(new[] { 0.5f, -0.25f, 0.75f }, 1, 44100));
+        AudioClip recording = Tone(new[] { 0.5f, -0.25f, 0.75f }, 1, 44100);
+        SavWav.Save(modulePath + "/audio/cat_Pronunciation.wav", recording);
+        SavWav.Save(modulePath + "/audio/cat_Phonetics.wav", recording);
         return modulePath;
     }
 
