@@ -61,6 +61,7 @@ public class MenuScreen : MonoBehaviour
     void ModuleSelect(string selectedModule)
     {
         ModuleScreen.moduleHandler = ModuleManager.instance.OpenModule(selectedModule);
+        if(ModuleScreen.moduleHandler == null || ModuleScreen.moduleHandler.manifest == null) return;
         SceneManager.LoadScene("Module");
     }
 

@@ -169,12 +169,12 @@ public class ModuleHandler
 
         WWW audioFileRequest = new WWW("file://" + clipName);
         float requestTimeout = Time.realtimeSinceStartup;
-        while(audioFileRequest == null && Time.realtimeSinceStartup - requestTimeout < 1.0f)
+        while(!audioFileRequest.isDone && Time.realtimeSinceStartup - requestTimeout < 1.0f)
         {
             Debug.Log("Wating for request");
         }
 
-        if(audioFileRequest == null)
+        if(!audioFileRequest.isDone)
         {
             Debug.Log("Audio file failed to load");
             return null;

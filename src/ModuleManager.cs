@@ -113,6 +113,13 @@ public class ModuleManager : MonoBehaviour
         string moduleZipPath = modulesListPath + "/" + moduleName + ".module";
         string modulePath    = GetWorkingFolderPath() + "/" + moduleName;
 
+        //Module name must not lead out of the modules and working folders
+        if(Path.GetDirectoryName(Path.GetFullPath(modulePath)) != Path.GetFullPath(GetWorkingFolderPath()))
+        {
+            Debug.Log("A module name cannot contain a path");
+            return;
+        }
+
         //Check if a module by this name already exists
         if(File.Exists(moduleZipPath))
         {

@@ -95,6 +95,7 @@ public class WordScreen : MonoBehaviour
 
     public void StartRecordPronunciation()
     {
+        if(recordProProgressRT.gameObject.activeSelf || recordPhoProgressRT.gameObject.activeSelf) return;
         Recorder.instance.Record(RecordingPronunciationFinished);
         recordProProgressRT.gameObject.SetActive(true);
     }
@@ -115,6 +116,7 @@ public class WordScreen : MonoBehaviour
 
     public void StartRecordPhonetics()
     {
+        if(recordProProgressRT.gameObject.activeSelf || recordPhoProgressRT.gameObject.activeSelf) return;
         Recorder.instance.Record(RecordingPhoneticsFinished);
         recordPhoProgressRT.gameObject.SetActive(true);
     }
@@ -201,7 +203,7 @@ public class WordScreen : MonoBehaviour
         }
 
         //Check if updated word exists
-        if(word == "New Word" && moduleHandler.WordExists(updatedWord))
+        if(updatedWord != word && moduleHandler.WordExists(updatedWord))
         {
             infoText.color = Color.red;
             infoText.text  = "This word already exists within the module.";

@@ -26,11 +26,11 @@ public class PlayerTests
         return output;
     }
 
-    //Modules/animals.module, holding the word "cat" with both recordings
-    void SeedModule()
+    //Modules/animals.module, holding the word "cat" with both recordings, and the other words given without any
+    void SeedModule(string otherWords = "")
     {
         Directory.CreateDirectory(folder + "/Modules");
-        ZipFile.CreateFromDirectory(RecordingTests.NewModuleFolder(folder + "/Seed"), folder + "/Modules/animals.module");
+        ZipFile.CreateFromDirectory(RecordingTests.NewModuleFolder(folder + "/Seed", otherWords), folder + "/Modules/animals.module");
     }
 
     string[] ModuleFiles()
@@ -45,13 +45,15 @@ public class PlayerTests
     }
 
     [Fact]
-    public void CreateModuleAndOneWhoseNameIsTaken()
+    public void CreateModuleAndOnesWhoseNameIsTakenOrLeadsOutOfTheFolder()
     {
-        string output = Run("call NewModule", "type ModuleName_Input birds", "call AddModule", "call NewModule", "call AddModule");
+        string output = Run("call NewModule", "type ModuleName_Input birds", "call AddModule", "call NewModule", "call AddModule",
+                            "call NewModule", "type ModuleName_Input ../Modules", "call AddModule");
 
         Assert.Equal(new[] { "birds.module" }, Directory.GetFiles(folder + "/Modules").Select(Path.GetFileName));
         Assert.Contains("> call AddModule\nbirds.module\n[Menu]\n  Content/birds (button)\n  Content/birds/Text: birds\n", output);
-        Assert.Contains("A module with the same name already exits", LastScreen(output));
+        Assert.Contains("> call AddModule\nA module with the same name already exits\n", output);
+        Assert.Contains("A module name cannot contain a path", LastScreen(output));
     }
 
     [Fact]
@@ -115,11 +117,12 @@ public class PlayerTests
     }
 
     [Fact]
-    public void RenameWordMovesItsClips()
+    public void RenameWordMovesItsClipsButNotOntoAnotherWord()
     {
-        SeedModule();
-        string output = Run("click animals", "click cat", "type WordText_Input kitten", "call SaveWord");
+        SeedModule(", \"dog\"");
+        string output = Run("click animals", "click cat", "type WordText_Input dog", "call SaveWord", "type WordText_Input kitten", "call SaveWord");
 
+        Assert.Contains("> call SaveWord\n[Word]\n  Title_Text: cat\n  Info_Text: This word already exists within the module.\n", output);
         Assert.Contains("Content/kitten (button)", LastScreen(output));
         Assert.Equal(new[] { "audio/kitten_Phonetics.wav", "audio/kitten_Pronunciation.wav" }, ModuleFiles().Where(file => file.StartsWith("audio/")).Select(file => file.Split(' ')[0]));
     }

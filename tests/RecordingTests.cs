@@ -7,12 +7,12 @@ using Xunit;
 
 public class RecordingTests
 {
-    //A module folder as ModuleManager extracts it, holding the word "cat" with both recordings
-    public static string NewModuleFolder(string parent)
+    //A module folder as ModuleManager extracts it, holding the word "cat" with both recordings, and the other words given without any
+    public static string NewModuleFolder(string parent, string otherWords = "")
     {
         string modulePath = parent + "/animals";
         Directory.CreateDirectory(modulePath + "/audio");
-        File.WriteAllText(modulePath + "/ModuleManifest.json", "{\"name\": \"animals\", \"wordList\": [\"cat\"]}");
+        File.WriteAllText(modulePath + "/ModuleManifest.json", "{\"name\": \"animals\", \"wordList\": [\"cat\"" + otherWords + "]}");
         AudioClip recording = Tone(new[] { 0.5f, -0.25f, 0.75f }, 1, 44100);
         SavWav.Save(modulePath + "/audio/cat_Pronunciation.wav", recording);
         SavWav.Save(modulePath + "/audio/cat_Phonetics.wav", recording);

@@ -86,16 +86,19 @@ namespace UnityEngine
 
     public class WWW
     {
-        string path;
+        AudioClip clip;
 
+        //Reads the whole file at once: the request is done when it is made
         public WWW(string url)
         {
-            path = url.Substring("file://".Length);
+            clip = ReadWav(url.Substring("file://".Length));
         }
+
+        public bool isDone => clip != null;
 
         public AudioClip GetAudioClip()
         {
-            return ReadWav(path);
+            return clip;
         }
 
         //Reads a 16-bit PCM WAV file
