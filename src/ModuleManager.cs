@@ -61,7 +61,7 @@ public class ModuleManager : MonoBehaviour
 
     public string[] GetModuleList()
     {
-        List<string> Lists = new List<string>();
+        List<string> moduleList = new List<string>();
 
         string listPath   = GetModuleListPath();
 
@@ -75,11 +75,11 @@ public class ModuleManager : MonoBehaviour
 
         foreach(var item in items)
         {
-            Lists.Add(item.Name.Remove(item.Name.LastIndexOf(".")));
+            moduleList.Add(item.Name.Remove(item.Name.LastIndexOf(".")));
             Debug.Log(item.Name);
         }
 
-        return Lists.ToArray();
+        return moduleList.ToArray();
     }
 
     public ModuleHandler OpenModule(string moduleName)
